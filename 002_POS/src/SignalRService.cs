@@ -29,7 +29,7 @@ public class SignalRService
     {
         try
         {
-            string url = "https://hub.example/drarenoHub";
+            string url = POS.App.Config.Server + "drarenoHub";
 
             // بناء الاتصال
             _connection = new HubConnectionBuilder()

@@ -4,7 +4,7 @@ using System.Windows;
 
 using Api.Models;
 
-using Koko.ClassLib;
+using Draveza.ClassLib;
 
 using MahApps.Metro.Controls.Dialogs;
 
@@ -58,7 +58,7 @@ public partial class App : Application
             Version = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString().Replace(".0.0", "");
             // Config must be read first because the culture and flow direction below come from it.
             Config = ConfigrationHelper.Read();
-            HttpHelper.SetConfigration("https://hub.example/api/", "Authentication/Login?Key=" + ApiKey, "Admin", "YOUR_PASSWORD", Device.MachineCode, Device.GetUserAgent());
+            HttpHelper.SetConfigration(Config.Server + "api/", "Authentication/Login?Key=" + ApiKey, "Admin", "YOUR_PASSWORD", Device.MachineCode, Device.GetUserAgent());
 
             EncryptionHelper.SetConfigration("YOUR_ENCRYPTION_KEY");
             // The culture is set before any window exists, so resource strings load in the

@@ -1,0 +1,8 @@
+namespace Api.Models
+{
+    public class JournalEntryModel
+    {
+        public JournalModel Journal { get; set; }
+        public decimal Amount { get; set; }
+    }
+}

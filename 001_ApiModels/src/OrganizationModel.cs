@@ -1,0 +1,7 @@
+namespace Api.Models
+{
+    public class OrganizationModel
+    {
+        public SubscriptionModel Subscription { get; set; }
+    }
+}

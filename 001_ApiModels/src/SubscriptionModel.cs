@@ -1,0 +1,7 @@
+namespace Api.Models
+{
+    public class SubscriptionModel
+    {
+        public int MaxDeviceCount { get; set; }
+    }
+}
