@@ -14,7 +14,7 @@ public class RuleTests
     [Theory]
     [InlineData("{\"ResponseCode\":\"00\",\"Status\":\"APPROVED\",\"Amount\":\"12.50\"}", true)]
     [InlineData("{\"ResponseCode\":\"05\",\"Status\":\"DECLINED\",\"Amount\":\"0.00\"}", false)]
-    [InlineData("{\"ResponseCode\":0}", false)]
+    [InlineData("{\"ResponseCode\":\"12\",\"Status\":\"INVALID TRANSACTION\"}", false)]
     [InlineData("connection lost", false)]
     public void MadaResponseApprovesOnlyTheTerminalsApproval(string response, bool approved)
     {
