@@ -58,7 +58,7 @@ public class Shop
     public Shop(ILogger<Shop> logger)
     {
         this.logger = logger;
-        var seed = JsonSerializer.Deserialize<Seed>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")));
+        var seed = JsonSerializer.Deserialize<Seed>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")), new JsonSerializerOptions { ReadCommentHandling = JsonCommentHandling.Skip });
         Store = seed.Store;
         Store.Id = Guid.NewGuid();
         users.AddRange(seed.Users.Select(x => (new UserModel { Id = Guid.NewGuid(), Title = x.Title, StoreId = Store.Id, Store = Store }, x.Uid, x.Password, x.Privilege)));
@@ -167,7 +167,14 @@ public class Shop
         return order.Status is Closed or Voided ? throw new RefusedException($"Order {order.Num} is already closed.") : order;
     }
 
+    /// <summary>
+    /// The open order that holds the line.
+    /// </summary>
+    private Order OrderOfLine(Guid lineId) => OpenOrder(Known(orders.FirstOrDefault(x => x.OrderProducts.Any(l => l.Id == lineId)), "line").Id);
+
     private static void Free(BoardModel board) => board.LastOrderId = null;
+
+    private void FreeBoards(Guid orderId) => Boards.Where(x => x.LastOrderId == orderId).ToList().ForEach(Free);
 
     private BoardModel FreeBoard(Guid id)
     {
@@ -232,7 +239,7 @@ public class Shop
         if (Recompute(order).Remaining <= 0 && order.OrderProducts.Count > 0)
         {
             order.Status = Closed;
-            Boards.Where(x => x.LastOrderId == order.Id).ToList().ForEach(Free);
+            FreeBoards(order.Id);
         }
         return order;
     }
@@ -252,7 +259,7 @@ public class Shop
     /// </summary>
     public Order OrderProductUpdate(OrderProductModel changed)
     {
-        var order = OpenOrder(Known(orders.FirstOrDefault(x => x.OrderProducts.Any(l => l.Id == changed.Id)), "line").Id);
+        var order = OrderOfLine(changed.Id);
         var line = order.OrderProducts.First(x => x.Id == changed.Id);
         line.ProductUnit = Known(bulk[line.ProductUnit.ProductId].ProductUnits.FirstOrDefault(x => x.Id == changed.ProductUnitId), "size");
         line.ProductUnitId = line.ProductUnit.Id;
@@ -267,7 +274,7 @@ public class Shop
 
     public Order OrderProductDelete(Guid id)
     {
-        var order = OpenOrder(Known(orders.FirstOrDefault(x => x.OrderProducts.Any(l => l.Id == id)), "line").Id);
+        var order = OrderOfLine(id);
         order.OrderProducts.RemoveAll(x => x.Id == id);
         return Recompute(order);
     }
@@ -353,7 +360,7 @@ public class Shop
     {
         var order = OpenOrder(id);
         var board = FreeBoard(boardId);
-        Boards.Where(x => x.LastOrderId == id).ToList().ForEach(Free);
+        FreeBoards(id);
         (order.BoardId, order.Board, board.LastOrderId) = (board.Id, board, id);
         return order;
     }
@@ -434,7 +441,7 @@ public class Shop
     {
         var order = Order(id);
         order.Status = Voided;
-        Boards.Where(x => x.LastOrderId == id).ToList().ForEach(Free);
+        FreeBoards(id);
         return order;
     }
 
