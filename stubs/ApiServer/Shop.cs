@@ -161,16 +161,14 @@ public class Shop
     /// <summary>
     /// The order, refused once it is closed, voided or cancelled.
     /// </summary>
-    private Order OpenOrder(Guid id)
-    {
-        var order = Order(id);
-        return order.Status is Closed or Voided ? throw new RefusedException($"Order {order.Num} is already closed.") : order;
-    }
+    private static Order Opened(Order order) => order.Status is Closed or Voided ? throw new RefusedException($"Order {order.Num} is already closed.") : order;
+
+    private Order OpenOrder(Guid id) => Opened(Order(id));
 
     /// <summary>
     /// The open order that holds the line.
     /// </summary>
-    private Order OrderOfLine(Guid lineId) => OpenOrder(Known(orders.FirstOrDefault(x => x.OrderProducts.Any(l => l.Id == lineId)), "line").Id);
+    private Order OrderOfLine(Guid lineId) => Opened(Known(orders.FirstOrDefault(x => x.OrderProducts.Any(l => l.Id == lineId)), "line"));
 
     private static void Free(BoardModel board) => board.LastOrderId = null;
 
@@ -312,7 +310,7 @@ public class Shop
     /// </summary>
     public Order OrderSettle(Guid id, bool cash)
     {
-        var order = Recompute(OpenOrder(id));
+        var order = OpenOrder(id);
         return Pay(order, cash ? order.Remaining : 0, cash ? 0 : order.Remaining);
     }
 
@@ -323,7 +321,7 @@ public class Shop
     /// </summary>
     public Order OrderCustomerSettle(Guid id)
     {
-        var order = Recompute(OpenOrder(id));
+        var order = OpenOrder(id);
         logger.LogInformation("Order {Num}: {Amount} put on the account of {Customer}", order.Num, order.Remaining, Customer(order).Title);
         order.Credit += Math.Max(order.Remaining, 0);
         return Charge(order);
@@ -334,7 +332,7 @@ public class Shop
     /// </summary>
     public Order OrderCustomerPoint(Guid id)
     {
-        var order = Recompute(OpenOrder(id));
+        var order = OpenOrder(id);
         var account = Customer(order);
         var points = Math.Clamp(account.Points, 0, Math.Max(order.Remaining, 0));
         account.Points -= points;

@@ -12,6 +12,8 @@ namespace ApiServer;
 /// </summary>
 public static class Terminal
 {
+    private static readonly string Invalid = JsonSerializer.Serialize(new { ResponseCode = "12", Status = "INVALID TRANSACTION" });
+
     public static string Answer(string request)
     {
         try
@@ -19,15 +21,16 @@ public static class Terminal
             using var json = JsonDocument.Parse(request);
             var body = json.RootElement.GetProperty("Body").GetString();
             var amount = decimal.Parse(json.RootElement.GetProperty("Amount").GetString(), CultureInfo.InvariantCulture);
-            return body != "SALE"
-                ? JsonSerializer.Serialize(new { ResponseCode = "12", Status = "INVALID TRANSACTION" })
-                : JsonSerializer.Serialize(amount > 0
-                    ? new { ResponseCode = "00", Status = "APPROVED", Amount = amount.ToString("F2", CultureInfo.InvariantCulture) }
-                    : new { ResponseCode = "05", Status = "DECLINED", Amount = amount.ToString("F2", CultureInfo.InvariantCulture) });
+            if (body != "SALE")
+            {
+                return Invalid;
+            }
+            var (code, status) = amount > 0 ? ("00", "APPROVED") : ("05", "DECLINED");
+            return JsonSerializer.Serialize(new { ResponseCode = code, Status = status, Amount = amount.ToString("F2", CultureInfo.InvariantCulture) });
         }
         catch (Exception ex) when (ex is JsonException or KeyNotFoundException or InvalidOperationException or FormatException or ArgumentNullException)
         {
-            return JsonSerializer.Serialize(new { ResponseCode = "12", Status = "INVALID TRANSACTION" });
+            return Invalid;
         }
     }
 
