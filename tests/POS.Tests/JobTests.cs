@@ -102,8 +102,9 @@ public class JobTests(ServerFixture server) : IClassFixture<ServerFixture>
     [Fact]
     public async Task OrderTakenOnAFreeBoardHoldsIt()
     {
-        var order = await TakeOrder("Burger", "Cola");
-        Assert.Equal((25m, 25m), (order.Total, order.Remaining));
+        var order = await TakeOrder("Burger", "Cola", "Burger Meal");
+        Assert.Equal((60m, 60m), (order.Total, order.Remaining));
+        Assert.Equal(["Burger Regular", "Cola Can", "Burger Meal"], order.OrderProducts.Select(x => x.ProductUnit.Title));
         Assert.Equal(order.Id, await Holder(order.BoardId.Value));
 
         var refused = await Assert.ThrowsAsync<Exception>(() => EndPoints.OrderAdd(Lang, UserId, order.BoardId.Value));
@@ -115,14 +116,14 @@ public class JobTests(ServerFixture server) : IClassFixture<ServerFixture>
     {
         var line = (await TakeOrder("Burger")).OrderProducts.Single();
         var bulk = await EndPoints.ProductGetBulkInfo(Lang, line.ProductUnit.ProductId);
-        var large = bulk.ProductUnits.Single(x => x.Title == "Large");
+        var large = bulk.ProductUnits.Single(x => x.Title == "Burger Large");
         var cheese = bulk.ProductAdditions.Single(x => x.ProductAddition.Addition.Title == "Cheese").ProductAddition;
         (line.ProductUnitId, line.Price, line.Qty, line.Note) = (large.Id, large.Price, 2, "No onion");
         line.OrderProductsAdditions.Add(new OrderProductsAdditionModel { Id = Guid.NewGuid(), OrderProductId = line.Id, ProductAdditionId = cheese.Id, Qty = 2, Price = 99 });
 
         line = (await EndPoints.OrderProductUpdate(Lang, line)).OrderProducts.Single();
         // 2 x 26 for the large size and 2 x 2 for the cheese at the catalogue's price.
-        Assert.Equal(("Large", 56m, "No onion"), (line.ProductUnit.Title, line.Total, line.Note));
+        Assert.Equal(("Burger Large", 56m, "No onion"), (line.ProductUnit.Title, line.Total, line.Note));
 
         (line.Price, line.DiscountPer) = (30, 100);
         Assert.Equal(4m, (await EndPoints.OrderProductUpdate(Lang, line)).Total);

@@ -1,4 +1,6 @@
+using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Navigation;
 
 using POS.Contracts.Services;
@@ -32,7 +34,10 @@ public class NavigationService : INavigationService
     public void NavigateTo(string pageKey, object parameter = null, bool clearNavigation = false)
     {
         this.clearNavigation = clearNavigation;
-        frame.Navigate(pageService.GetPage(pageKey), parameter);
+        var page = pageService.GetPage(pageKey);
+        // A frame stops inherited properties, so each page follows the shared FlowDirection itself.
+        page.SetBinding(FrameworkElement.FlowDirectionProperty, new Binding(nameof(App.Helper.FlowDirection)) { Source = App.Helper });
+        frame.Navigate(page, parameter);
     }
 
     public void GoBack()

@@ -1,3 +1,6 @@
+using System.Windows.Controls;
+using System.Windows.Input;
+
 using POS.ViewModels;
 
 namespace POS.Views;
@@ -12,4 +15,9 @@ public partial class OrderPage
         InitializeComponent();
         DataContext = viewModel;
     }
+
+    /// <summary>
+    /// A journal row, or its amount box, taking the focus selects it; the selection outlives the focus.
+    /// </summary>
+    private void JournalGotKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e) => ((ListBoxItem)sender).IsSelected = true;
 }
