@@ -41,8 +41,6 @@ public class SignalRService
                 })
                 .Build();
 
-            await _connection.StartAsync();
-
             _connection.On<string>("ReceiveMessage", (orderId) =>
             {
                 // Messages arrive off the UI thread, and the menu items are UI-bound, so the
@@ -71,9 +69,12 @@ public class SignalRService
                     }
                 });
             });
+
+            await _connection.StartAsync();
         }
         catch (Exception ex)
         {
+            POS.App.ShowMessage(ex.Message);
         }
     }
 

@@ -72,7 +72,12 @@ public partial class App : Application
             }
 
         }
-        catch { }
+        catch (Exception ex)
+        {
+            // Without a readable config the app has no server or language to run with.
+            MessageBox.Show(ex.Message);
+            Environment.Exit(1);
+        }
     }
 
     /// <summary>

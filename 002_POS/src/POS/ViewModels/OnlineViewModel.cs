@@ -153,10 +153,12 @@ public class OnlineViewModel : ObservableObject, INavigationAware
     {
         App.Helper.Showloading = Visibility.Visible;
 
-        // The cancelled order is assigned and then cleared at once by CloseBtn, and the list is
-        // not reloaded.
+        // The cancelled order is assigned and then cleared at once by CloseBtn, after the list is
+        // reloaded without it.
         SelectedItem = HandleOrder(await EndPoints.OrderCancel(App.Config.Langauge, online.Order.Id));
-
+        var current = await EndPoints.OrderGetCurrentOnline(App.Config.Langauge, App.User.Id);
+        Source.Clear();
+        current.ForEach(x => Source.Add(HandleOrder(x)));
         CloseBtn();
         App.Helper.Showloading = Visibility.Collapsed;
     }

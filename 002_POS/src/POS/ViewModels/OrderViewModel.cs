@@ -1348,11 +1348,10 @@ public class OrderViewModel : ObservableObject, INavigationAware
                 if (DoSettle)
                 {
                     // The payment is recorded as a non-cash amount first, then tagged to the
-                    // chosen journal with the same amount. The journal call's result goes to the
-                    // backing field, so the Order change notification comes only from the payment
-                    // call.
+                    // chosen journal with the same amount. Each call's result replaces the shown
+                    // order.
                     Order = await EndPoints.OrderAddPayment(App.Config.Langauge, Order.Id, 0, remained);
-                    order = await EndPoints.OrderAddJournalEntry(App.Config.Langauge, Order.Id, SelectedJournal.JournalEntry.Journal.Id, remained);
+                    Order = await EndPoints.OrderAddJournalEntry(App.Config.Langauge, Order.Id, SelectedJournal.JournalEntry.Journal.Id, remained);
                 }
                 // This is checked even when the terminal declined and nothing was posted. In that
                 // case Order still holds the pre-payment remaining, so the screen stays open.
@@ -1375,8 +1374,8 @@ public class OrderViewModel : ObservableObject, INavigationAware
         {
             App.Helper.Showloading = Visibility.Visible;
             OrderModel order;
-            // Merge joins this order with the target board's order, and the alternative moves it
-            // to the empty board. Both return to the previous screen.
+            // Merge adds the chosen empty board to this order, and the alternative moves the order
+            // to it. Both return to the previous screen.
             if (Merge)
             {
                 order = await EndPoints.OrderMergeBoard(App.Config.Langauge, Order.Id, Id);
