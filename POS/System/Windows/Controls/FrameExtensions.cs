@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-// Helpers/FrameExtensions.cs
 namespace System.Windows.Controls
 { 
 
