@@ -126,8 +126,7 @@ public class OnlineViewModel : ObservableObject, INavigationAware
     private async Task PrintBtn(OnlineModel online)
     {
         App.Helper.Showloading = Visibility.Visible;
-        var order = await EndPoints.OrderPrint(App.Config.Langauge, online.Order.Id);
-        SelectedItem = HandleOrder(order);
+        SelectedItem = HandleOrder(await EndPoints.OrderPrint(App.Config.Langauge, online.Order.Id));
         App.Helper.Showloading = Visibility.Collapsed;
     }
 

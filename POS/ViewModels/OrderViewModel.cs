@@ -288,7 +288,7 @@ public class OrderViewModel : ObservableObject, INavigationAware
                 // The board is fetched again only when the subscription allows more than one
                 // device, since another device may have opened an order on it. Otherwise the
                 // passed board is used as is.
-                if (((App.User.Store?.Organization?.Subscription?.MaxDeviceCount ?? 0) > 1))
+                if ((App.User.Store?.Organization?.Subscription?.MaxDeviceCount ?? 0) > 1)
                 {
                     Board = await EndPoints.BoardGetById(App.Config.Langauge, Board.Id);
                 }
@@ -411,7 +411,7 @@ public class OrderViewModel : ObservableObject, INavigationAware
         if (Order != null)
         {
             // Each add returns the whole order from the server, which replaces the local one.
-            Order = await EndPoints.OrderProductAdd(App.Config.Langauge, Order?.Id ?? Guid.Empty, product.Id);
+            Order = await EndPoints.OrderProductAdd(App.Config.Langauge, Order.Id, product.Id);
             if (product.Combo)
             {
                 // Combo products open the line editor straight away on the newest line so their
@@ -582,8 +582,7 @@ public class OrderViewModel : ObservableObject, INavigationAware
             {
                 // The typed amount goes into the cash slot or the card slot, never both. For
                 // example, 25 in cash sends (25, 0) and 25 by card sends (0, 25).
-                OrderModel order = await EndPoints.OrderAddPayment(App.Config.Langauge, Order.Id, Cash ? remained : 0, Cash ? 0 : remained);
-                Order = order;
+                Order = await EndPoints.OrderAddPayment(App.Config.Langauge, Order.Id, Cash ? remained : 0, Cash ? 0 : remained);
             }
             // The screen closes only once the server reports nothing left to pay. Partial payments
             // keep it open with the keypad cleared.
@@ -607,8 +606,7 @@ public class OrderViewModel : ObservableObject, INavigationAware
         if (Order?.AddressId != null)
         {
             App.Helper.Showloading = Visibility.Visible;
-            OrderModel order = await EndPoints.OrderCustomerSettle(App.Config.Langauge, Order.Id);
-            Order = order;
+            Order = await EndPoints.OrderCustomerSettle(App.Config.Langauge, Order.Id);
             navigation.GoBack();
             App.Helper.Showloading = Visibility.Collapsed;
         }
@@ -628,8 +626,7 @@ public class OrderViewModel : ObservableObject, INavigationAware
     {
         App.Helper.Showloading = Visibility.Visible;
         // The keypad text is sent as the coupon code as typed.
-        OrderModel order = await EndPoints.OrderAddCoupon(App.Config.Langauge, Order.Id, ChargeInput);
-        Order = order;
+        Order = await EndPoints.OrderAddCoupon(App.Config.Langauge, Order.Id, ChargeInput);
         if (Order.Remaining == 0)
         {
             navigation.GoBack();
@@ -644,8 +641,7 @@ public class OrderViewModel : ObservableObject, INavigationAware
         if (decimal.TryParse(ChargeInput, out decimal per))
         {
             App.Helper.Showloading = Visibility.Visible;
-            OrderModel order = await EndPoints.OrderAddDiscountPer(App.Config.Langauge, Order.Id, per);
-            Order = order;
+            Order = await EndPoints.OrderAddDiscountPer(App.Config.Langauge, Order.Id, per);
             if (Order.Remaining == 0)
             {
                 navigation.GoBack();
@@ -666,16 +662,14 @@ public class OrderViewModel : ObservableObject, INavigationAware
         if (Order?.AddressId != null)
         {
             App.Helper.Showloading = Visibility.Visible;
-            OrderModel order = await EndPoints.OrderCustomerPoint(App.Config.Langauge, Order.Id);
-            Order = order;
+            Order = await EndPoints.OrderCustomerPoint(App.Config.Langauge, Order.Id);
             AccountSource = await EndPoints.AccountGetAll(App.Config.Langauge, App.User.Id);
             Accounts.Clear();
             AccountSource.ForEach(x => { Accounts.Add(x); });
             if (Order.Remaining == 0)
             {
                 // When points cover the whole bill the order is settled as cash, which closes it.
-                order = await EndPoints.OrderSettle(App.Config.Langauge, Order.Id, true);
-                Order = order;
+                Order = await EndPoints.OrderSettle(App.Config.Langauge, Order.Id, true);
                 navigation.GoBack();
             }
             ChargeClearBtn();
@@ -709,8 +703,7 @@ public class OrderViewModel : ObservableObject, INavigationAware
         {
             App.Helper.Showloading = Visibility.Visible;
             // The server does the split, and the screen closes right after.
-            OrderModel order = await EndPoints.OrderSplitBoard(App.Config.Langauge, Order.Id);
-            Order = order;
+            Order = await EndPoints.OrderSplitBoard(App.Config.Langauge, Order.Id);
             navigation.GoBack();
             App.Helper.Showloading = Visibility.Collapsed;
         }
@@ -760,8 +753,7 @@ public class OrderViewModel : ObservableObject, INavigationAware
         if (Order != null)
         {
             App.Helper.Showloading = Visibility.Visible;
-            OrderModel order = await EndPoints.OrderPrint(App.Config.Langauge, Order.Id, kitchen);
-            Order = order;
+            Order = await EndPoints.OrderPrint(App.Config.Langauge, Order.Id, kitchen);
             App.Helper.Showloading = Visibility.Collapsed;
         }
     }
@@ -798,8 +790,7 @@ public class OrderViewModel : ObservableObject, INavigationAware
         if (Order != null)
         {
             App.Helper.Showloading = Visibility.Visible;
-            OrderModel order = await EndPoints.OrderProductDeleteAll(App.Config.Langauge, Order.Id);
-            Order = order;
+            Order = await EndPoints.OrderProductDeleteAll(App.Config.Langauge, Order.Id);
             HandleVisibility();
             App.Helper.Showloading = Visibility.Collapsed;
         }
@@ -853,8 +844,7 @@ public class OrderViewModel : ObservableObject, INavigationAware
     private async Task DeleteBtn()
     {
         App.Helper.Showloading = Visibility.Visible;
-        OrderModel order = await EndPoints.OrderProductDelete(App.Config.Langauge, SelectedOrderProduct.Id);
-        Order = order;
+        Order = await EndPoints.OrderProductDelete(App.Config.Langauge, SelectedOrderProduct.Id);
         HandleVisibility();
         App.Helper.Showloading = Visibility.Collapsed;
     }
@@ -869,8 +859,7 @@ public class OrderViewModel : ObservableObject, INavigationAware
         // The note is written on the local line and then sent with the whole line. This also saves
         // any unsaved quantity, price, size or addition changes.
         SelectedOrderProduct.Note = NoteInput;
-        OrderModel order = await EndPoints.OrderProductUpdate(App.Config.Langauge, SelectedOrderProduct);
-        Order = order;
+        Order = await EndPoints.OrderProductUpdate(App.Config.Langauge, SelectedOrderProduct);
         HandleVisibility();
         App.Helper.Showloading = Visibility.Collapsed;
     }
@@ -1143,8 +1132,7 @@ public class OrderViewModel : ObservableObject, INavigationAware
         if (Order != null)
         {
             App.Helper.Showloading = Visibility.Visible;
-            OrderModel order = await EndPoints.OrderAddAddress(App.Config.Langauge, Order.Id, address.Id);
-            Order = order;
+            Order = await EndPoints.OrderAddAddress(App.Config.Langauge, Order.Id, address.Id);
             // Clearing the search fields re-runs the filter, so the full customer list is shown
             // next time.
             Phone = Description = Name = string.Empty;
@@ -1161,8 +1149,7 @@ public class OrderViewModel : ObservableObject, INavigationAware
         if (Order != null)
         {
             App.Helper.Showloading = Visibility.Visible;
-            OrderModel order = await EndPoints.OrderAddAddress(App.Config.Langauge, Order.Id, null);
-            Order = order;
+            Order = await EndPoints.OrderAddAddress(App.Config.Langauge, Order.Id, null);
             Phone = Description = Name = string.Empty;
             HandleVisibility();
             App.Helper.Showloading = Visibility.Collapsed;
@@ -1183,8 +1170,7 @@ public class OrderViewModel : ObservableObject, INavigationAware
             AddressModel address = await EndPoints.AddressAdd(App.Config.Langauge, new AddressModel { AccountId = SelectedAccount.Id, Description = description });
             if (address != null)
             {
-                OrderModel order = await EndPoints.OrderAddAddress(App.Config.Langauge, Order.Id, address.Id);
-                Order = order;
+                Order = await EndPoints.OrderAddAddress(App.Config.Langauge, Order.Id, address.Id);
                 Phone = Description = Name = string.Empty;
                 HandleVisibility();
             }
@@ -1212,8 +1198,7 @@ public class OrderViewModel : ObservableObject, INavigationAware
                 AddressModel address = await EndPoints.AddressAdd(App.Config.Langauge, new AddressModel { AccountId = account.Id, Description = description });
                 if (address != null)
                 {
-                    OrderModel order = await EndPoints.OrderAddAddress(App.Config.Langauge, Order.Id, address.Id);
-                    Order = order;
+                    Order = await EndPoints.OrderAddAddress(App.Config.Langauge, Order.Id, address.Id);
                     Phone = Description = Name = string.Empty;
                     HandleVisibility();
                 }
@@ -1231,8 +1216,7 @@ public class OrderViewModel : ObservableObject, INavigationAware
         {
             App.Helper.Showloading = Visibility.Visible;
             // Passing null removes the driver from the order.
-            OrderModel order = await EndPoints.OrderAddDriver(App.Config.Langauge, Order.Id, null);
-            Order = order;
+            Order = await EndPoints.OrderAddDriver(App.Config.Langauge, Order.Id, null);
             HandleVisibility();
             App.Helper.Showloading = Visibility.Collapsed;
         }
@@ -1246,8 +1230,7 @@ public class OrderViewModel : ObservableObject, INavigationAware
         if (Order != null && SelectedDriver != null)
         {
             App.Helper.Showloading = Visibility.Visible;
-            OrderModel order = await EndPoints.OrderAddDriver(App.Config.Langauge, Order.Id, SelectedDriver.Id);
-            Order = order;
+            Order = await EndPoints.OrderAddDriver(App.Config.Langauge, Order.Id, SelectedDriver.Id);
             HandleVisibility();
             App.Helper.Showloading = Visibility.Collapsed;
         }
@@ -1271,8 +1254,7 @@ public class OrderViewModel : ObservableObject, INavigationAware
             App.Helper.Showloading = Visibility.Visible;
             // Order.Note is bound directly to the note box, so the text typed is already on the
             // model. This call stores it.
-            OrderModel order = await EndPoints.OrderAddNote(App.Config.Langauge, Order.Id, Order.Note);
-            Order = order;
+            Order = await EndPoints.OrderAddNote(App.Config.Langauge, Order.Id, Order.Note);
             HandleVisibility();
             App.Helper.Showloading = Visibility.Collapsed;
         }
@@ -1373,18 +1355,16 @@ public class OrderViewModel : ObservableObject, INavigationAware
         if (Order != null)
         {
             App.Helper.Showloading = Visibility.Visible;
-            OrderModel order;
             // Merge adds the chosen empty board to this order, and the alternative moves the order
             // to it. Both return to the previous screen.
             if (Merge)
             {
-                order = await EndPoints.OrderMergeBoard(App.Config.Langauge, Order.Id, Id);
+                Order = await EndPoints.OrderMergeBoard(App.Config.Langauge, Order.Id, Id);
             }
             else
             {
-                order = await EndPoints.OrderChangeBoard(App.Config.Langauge, Order.Id, Id);
+                Order = await EndPoints.OrderChangeBoard(App.Config.Langauge, Order.Id, Id);
             }
-            Order = order;
 
             navigation.GoBack();
             App.Helper.Showloading = Visibility.Collapsed;
