@@ -97,12 +97,12 @@ public class OrderViewModel : ObservableObject, INavigationAware
     }
     private void CalcRemaining()
     {
-        if (decimal.TryParse(ChargeInput, out decimal remained))
+        if (decimal.TryParse(ChargeInput, out decimal amount))
         {
             // The typed amount is subtracted from the order balance and rounded to 3 places. For
             // example, remaining 12.5 and typed 5 give 7.5, and typed 20 gives -7.5, which is
             // change due. With no order the base is 0.
-            Remaining = Math.Round((Order?.Remaining ?? 0) - remained, 3);
+            Remaining = Math.Round((Order?.Remaining ?? 0) - amount, 3);
         }
         else
         {
@@ -532,7 +532,7 @@ public class OrderViewModel : ObservableObject, INavigationAware
     {
         bool DoSettle = true;
         // An empty or unparsable keypad value does nothing at all, and no loader is shown.
-        if (decimal.TryParse(ChargeInput, out decimal remained))
+        if (decimal.TryParse(ChargeInput, out decimal amount))
         {
             App.Helper.Showloading = Visibility.Visible;
             // Split payments charge the terminal for the typed amount, not the order remaining.
@@ -545,7 +545,7 @@ public class OrderViewModel : ObservableObject, INavigationAware
                     Token = "",
                     Terminal_id = "1",
                     Client_id = "",
-                    Amount = remained.ToString("F2")
+                    Amount = amount.ToString("F2")
                 };
 
                 try
@@ -582,7 +582,7 @@ public class OrderViewModel : ObservableObject, INavigationAware
             {
                 // The typed amount goes into the cash slot or the card slot, never both. For
                 // example, 25 in cash sends (25, 0) and 25 by card sends (0, 25).
-                Order = await EndPoints.OrderAddPayment(App.Config.Langauge, Order.Id, Cash ? remained : 0, Cash ? 0 : remained);
+                Order = await EndPoints.OrderAddPayment(App.Config.Langauge, Order.Id, Cash ? amount : 0, Cash ? 0 : amount);
             }
             // The screen closes only once the server reports nothing left to pay. Partial payments
             // keep it open with the keypad cleared.
@@ -927,8 +927,8 @@ public class OrderViewModel : ObservableObject, INavigationAware
         ChargeInput = input;
     }
 
-    public ICommand AllChargeNumClickCommand => new RelayCommand<object>((o) => AllChargeNumNumBtn());
-    private void AllChargeNumNumBtn()
+    public ICommand AllChargeNumClickCommand => new RelayCommand<object>((o) => AllChargeNumBtn());
+    private void AllChargeNumBtn()
     {
         // The full remaining amount is put into the keypad without trailing zeros, so further
         // digits append sensibly.
@@ -1279,8 +1279,8 @@ public class OrderViewModel : ObservableObject, INavigationAware
             // The journal amount is capped at what is still owed. For example, an entry of 50
             // against a remaining 30.5 charges 30.5, and an entry of 20 charges 20. A zero or
             // negative result does nothing.
-            decimal remained = SelectedJournal.JournalEntry.Amount > order.Remaining ? order.Remaining : SelectedJournal.JournalEntry.Amount;
-            if (remained > 0)
+            decimal amount = SelectedJournal.JournalEntry.Amount > order.Remaining ? order.Remaining : SelectedJournal.JournalEntry.Amount;
+            if (amount > 0)
             {
                 App.Helper.Showloading = Visibility.Visible;
                 // This journal path always goes through the card terminal when the store has
@@ -1294,7 +1294,7 @@ public class OrderViewModel : ObservableObject, INavigationAware
                         Token = "",
                         Terminal_id = "1",
                         Client_id = "",
-                        Amount = remained.ToString("F2")
+                        Amount = amount.ToString("F2")
                     };
 
                     try
@@ -1332,8 +1332,8 @@ public class OrderViewModel : ObservableObject, INavigationAware
                     // The payment is recorded as a non-cash amount first, then tagged to the
                     // chosen journal with the same amount. Each call's result replaces the shown
                     // order.
-                    Order = await EndPoints.OrderAddPayment(App.Config.Langauge, Order.Id, 0, remained);
-                    Order = await EndPoints.OrderAddJournalEntry(App.Config.Langauge, Order.Id, SelectedJournal.JournalEntry.Journal.Id, remained);
+                    Order = await EndPoints.OrderAddPayment(App.Config.Langauge, Order.Id, 0, amount);
+                    Order = await EndPoints.OrderAddJournalEntry(App.Config.Langauge, Order.Id, SelectedJournal.JournalEntry.Journal.Id, amount);
                 }
                 // This is checked even when the terminal declined and nothing was posted. In that
                 // case Order still holds the pre-payment remaining, so the screen stays open.
